@@ -13,6 +13,17 @@ namespace MelviVio
         public bool DesktopShortcut;
     }
 
+    public enum InstallPhase { Prepare, Unpack, Finish }
+
+    /// <summary>
+    /// One report of the run: Fraction is 0 to 1 of the whole bar.
+    /// </summary>
+    public sealed class InstallProgress
+    {
+        public double Fraction;
+        public InstallPhase Phase;
+    }
+
     /// <summary>
     /// Extracts the embedded installer to a temp folder and runs it silently
     /// (/S) into the chosen folder. Extraction is fast; the long installer run is

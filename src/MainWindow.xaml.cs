@@ -434,10 +434,10 @@ namespace MelviVio
         }
 
         private void OnOpenTerms(object sender, RoutedEventArgs e)
-            => InstallEnvironment.OpenUrl("https://terms.example/agb");
+            => InstallEnvironment.OpenUrl(Product.TermsUrl);
 
         private void OnOpenPrivacy(object sender, RoutedEventArgs e)
-            => InstallEnvironment.OpenUrl("https://privacy.example/datenschutz");
+            => InstallEnvironment.OpenUrl(Product.PrivacyUrl);
 
         // ----------------------------------------------------------------- wizard nav ----
 
@@ -519,7 +519,7 @@ namespace MelviVio
             // Cleared before either page is shown, so their chrome re-enables the close button and
             // closing is no longer cancelled.
             _installing = false;
-            if (result.Outcome == InstallOutcome.Done)
+            if (result.Outcome == InstallOutcome.Success)
             {
                 if (!_demo)
                 {
@@ -628,7 +628,7 @@ namespace MelviVio
                     // be drawn at width 0.
                     UpdateLayout();
                     _shown = 0;
-                    SetProgress(0.62, InstallPhase.Copy, animate: false);
+                    SetProgress(0.62, InstallPhase.Unpack, animate: false);
                 });
                 Snap(dir, lang, "5-fertig", () => ShowPage(Page.Done));
                 Snap(dir, lang, "6-fehler", () =>
