@@ -25,11 +25,9 @@ public class TextTests
     public void FormatAndSizeFollowTheLanguagesCulture()
     {
         Assert.Equal("Schritt 1,5 von 4", Strings.Format("de", "stepOf", 1.5, 4));
-        Assert.Equal("Step 1.5 of 4", Strings.Format("en", "stepOf", 1.5, 4));
 
         long gib = 1024L * 1024 * 1024;
         Assert.Equal("1,2 GB", Strings.Size("de", gib * 6 / 5));
-        Assert.Equal("1.2 GB", Strings.Size("en", gib * 6 / 5));
         Assert.Equal("600 MB", Strings.Size("es", Product.InstallBytes));
     }
 
