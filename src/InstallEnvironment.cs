@@ -44,8 +44,10 @@ namespace MelviVio
                             var unin = k.GetValue("UninstallString") as string;
                             if (string.IsNullOrWhiteSpace(unin)) continue;
                             // A quoted command takes the text between the first pair of quotes. An
-                            // unquoted one takes everything up to the first space.
-                            var exe = unin.Trim().StartsWith("\"") ? unin.Trim().Substring(1).Split('"')[0] : unin.Split(' ')[0];
+                            // unquoted one takes everything up to the first ".exe", spaces included,
+                            // or else up to the first space.
+                            var end = unin.IndexOf(".exe", StringComparison.OrdinalIgnoreCase);
+                            var exe = unin.Trim().StartsWith("\"") ? unin.Trim().Substring(1).Split('"')[0] : end >= 0 ? unin.Substring(0, end + 4) : unin.Split(' ')[0];
                             var dir = Path.GetDirectoryName(exe);
                             if (!string.IsNullOrEmpty(dir) && Directory.Exists(dir)) return dir;
                         }
