@@ -22,12 +22,12 @@ namespace MelviVio
             try
             {
                 // Only per-user uninstall entries under CurrentUser are searched.
-                using (var hklm = Registry.CurrentUser.OpenSubKey(UninstallRoot))
+                using (var hkcu = Registry.CurrentUser.OpenSubKey(UninstallRoot))
                 {
-                    if (hklm == null) return null;
-                    foreach (var name in hklm.GetSubKeyNames())
+                    if (hkcu == null) return null;
+                    foreach (var name in hkcu.GetSubKeyNames())
                     {
-                        using (var k = hklm.OpenSubKey(name))
+                        using (var k = hkcu.OpenSubKey(name))
                         {
                             // Only an exact DisplayName match counts. A subkey that vanished
                             // mid-loop gives null and is skipped.
