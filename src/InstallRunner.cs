@@ -100,9 +100,9 @@ namespace MelviVio
                 _log("run " + args);
 
                 var before = InstallEnvironment.DirSize(o.Directory);
-                var target_bytes = (double)Product.InstallBytes;
+                var targetBytes = (double)Product.InstallBytes;
                 // An existing folder over 30% of the expected size is treated as an upgrade.
-                bool incremental = before > target_bytes * 0.30;   // upgrade, not a fresh install
+                bool incremental = before > targetBytes * 0.30;   // upgrade, not a fresh install
                 double last = PrepareShare;
                 var sw = Stopwatch.StartNew();
                 using (var p = Process.Start(new ProcessStartInfo(payloadPath, args) { UseShellExecute = false, CreateNoWindow = true }))
@@ -116,7 +116,7 @@ namespace MelviVio
                         if (incremental && now < before * 0.5) incremental = false;   // folder was wiped, not added to
                         // On an upgrade the folder size says little, so progress
                         // then follows elapsed time alone.
-                        double fromBytes = incremental ? 0 : Math.Min(1.0, now / target_bytes);
+                        double fromBytes = incremental ? 0 : Math.Min(1.0, now / targetBytes);
                         // The time curve caps at 0.6 and reaches about 0.38 after 60 s.
                         double fromTime = 0.6 * (1 - Math.Exp(-sw.Elapsed.TotalSeconds / 60.0));
                         double f = Math.Max(fromBytes, fromTime);
