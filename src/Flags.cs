@@ -59,7 +59,7 @@ namespace MelviVio
             double height = width * H / W;
             // The clip radius matches the border's CornerRadius of 3.5, so the flag and the
             // hairline round together.
-            var host = new Grid
+            return new Grid
             {
                 Width = width, Height = height,
                 Clip = new RectangleGeometry(new Rect(0, 0, width, height), 3.5, 3.5),
@@ -76,7 +76,6 @@ namespace MelviVio
                     },
                 },
             };
-            return host;
         }
 
         static Brush B(string hex) => (Brush)new BrushConverter().ConvertFromString(hex);
